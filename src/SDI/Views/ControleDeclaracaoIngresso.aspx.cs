@@ -132,7 +132,7 @@ namespace SDI.Views
                 String IdDeclaracaoIngresso = (sender as ImageButton).CommandArgument;
                 if (IdDeclaracaoIngresso != "")
                 {
-                    DeclaracaoIngresso DeclaracaoIngresso = new DeclaracaoIngressoCtrl().ObterPorId(Convert.ToInt32(IdDeclaracaoIngresso));
+                    DAL.Entity.SDI.DeclaracaoIngresso DeclaracaoIngresso = new DeclaracaoIngressoCtrl().ObterPorId(Convert.ToInt32(IdDeclaracaoIngresso));
                     if (DeclaracaoIngresso != null)
                     {
                         // The history query returns at most one row: the most recent entry among
@@ -280,7 +280,7 @@ namespace SDI.Views
                     {
                         // Cells[1] holds the zero-padded id from the query, for example
                         // "00000123". Convert.ToInt32 turns it back into 123.
-                        DeclaracaoIngresso DeclaracaoIngresso = DeclaracaoIngressoCtrl.ObterPorId(Convert.ToInt32(grdIngressante.Rows[i].Cells[1].Text));
+                        DAL.Entity.SDI.DeclaracaoIngresso DeclaracaoIngresso = DeclaracaoIngressoCtrl.ObterPorId(Convert.ToInt32(grdIngressante.Rows[i].Cells[1].Text));
 
                         if (DeclaracaoIngresso != null)
                         {
@@ -790,7 +790,7 @@ namespace SDI.Views
                         CheckBox = (CheckBox)grdIngressante.Rows[i].FindControl("chkSeleciona");
                         if (CheckBox.Checked)
                         {
-                            DeclaracaoIngresso DeclaracaoIngresso = DeclaracaoIngressoCtrl.ObterPorId(Convert.ToInt32(grdIngressante.Rows[i].Cells[1].Text));
+                            DAL.Entity.SDI.DeclaracaoIngresso DeclaracaoIngresso = DeclaracaoIngressoCtrl.ObterPorId(Convert.ToInt32(grdIngressante.Rows[i].Cells[1].Text));
                             // The personal data read here belongs to the logged-in user. It
                             // supplies the name in the notice and the address the notice is sent
                             // to.

@@ -1,5 +1,6 @@
 using DAL.Persistence;
 using DAL.Entity.SDI;
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Web;
@@ -70,6 +71,20 @@ namespace Site.Controllers
             {
                 throw;
             }
+        }
+
+        /// <summary>
+        /// True when the entrant has a declaration whose period overlaps the given one and that
+        /// has not reached the final approval (state 4).
+        /// </summary>
+        public bool IngressanteRegistrado(int IdIngressante, DateTime DataInicial, DateTime DataFinal)
+        {
+            foreach (DeclaracaoIngresso Declaracao in new GenericDAL().ListarTodos(typeof(DeclaracaoIngresso), "IdIngressante", IdIngressante))
+            {
+                if (Declaracao.Estado != 4 && Declaracao.DataInicial <= DataFinal && Declaracao.DataFinal >= DataInicial)
+                    return true;
+            }
+            return false;
         }
 
         public bool Excluir(DeclaracaoIngresso Dados)

@@ -24,7 +24,7 @@ namespace Site.Controllers
         {
             try
             {
-                return new GenericDAL().ListarTodos(typeof(UsuarioDadosPessoais), "Descricao");
+                return new GenericDAL().ListarTodos(typeof(UsuarioDadosPessoais), "Nome");
             }
             catch
             {
