@@ -40,6 +40,8 @@ namespace Site.Security
 
         protected void AutenticarUsuario()
         {
+            this.ValidarCampos();
+
             var authEventArgs = new AuthenticateEventArgs();
 
             UsuarioCtrl vControle = new UsuarioCtrl();
