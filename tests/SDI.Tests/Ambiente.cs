@@ -40,6 +40,17 @@ namespace SDI.Tests
                 return new string(Enumerable.Range(0, tamanho).Select(i => (char)('0' + Sorteio.Next(10))).ToArray());
         }
 
+        public static string CpfValido()
+        {
+            string cpf = Codigo(9);
+            for (int tamanho = 9; tamanho < 11; tamanho++)
+            {
+                int soma = Enumerable.Range(0, tamanho).Sum(i => (cpf[i] - '0') * (tamanho + 1 - i)) % 11;
+                cpf += soma < 2 ? 0 : 11 - soma;
+            }
+            return cpf;
+        }
+
         public static string Hash(string senha)
         {
             using (MD5 md5 = MD5.Create())

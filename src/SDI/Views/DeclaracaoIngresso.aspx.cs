@@ -633,7 +633,7 @@ namespace SDI.Views
                             }
 
                             linha["tipo"] = desc_tipo;
-                            linha["estrangeiro"] = chkEstrangeiro.Checked ? "S" : "N";
+                            linha["estrangeiro"] = ingressante.Estrangeiro.ToString();
                             linha["estado"] = string.Empty;
 
                             dt.Rows.Add(linha);
@@ -932,7 +932,7 @@ namespace SDI.Views
                 {
                     sql += " and upper(embarcacao) like concat('%', @palavra_chave, '%')";
                 }
-                else if (ddlCriterioOpi.SelectedValue == "0")
+                else if (ddlCriterioOpi.SelectedValue == "1")
                 {
                     sql += " and upper(embarcacao) like concat(@palavra_chave, '%')";
                 }
@@ -1070,6 +1070,7 @@ namespace SDI.Views
                             DI.DataInicial = Convert.ToDateTime(txtDataInicial.Text);
                             DI.DataFinal = Convert.ToDateTime(txtDataFinal.Text);
                             DI.Estado = 0;//0-pendente|1-aprovada|2-reprovada
+                            DI.IdUsuario = Usuario.Id;
 
                             if (!new DeclaracaoIngressoCtrl().Gravar(DI))
                             {
@@ -1212,6 +1213,11 @@ namespace SDI.Views
                     ingressante.NR33DataValidade = Convert.ToDateTime(txtCertificadoNR33Validade.Text);
                 }
 
+                ingressante = ingressanteCtrl.GravarComRetorno(ingressante);
+
+                if (ingressante == null)
+                    throw new Exception("Houve um erro ao tentar armazenar este registro. Por favor, tente novamente e, se o problema persistir, entre em contato com o administrador do sistema.");
+
                 if (ddlTipoIngressanteCadastro.SelectedValue != "V")
                 {
                     Extensao = ingressante.Id.ToString() + Path.GetExtension(fuContrato.PostedFile.FileName);
@@ -1223,10 +1229,7 @@ namespace SDI.Views
                     fuQualificacaoCivil.PostedFile.SaveAs(Server.MapPath("~/Upload/QualificacaoCivil") + "\\" + Extensao);
                 }
 
-                ingressante = ingressanteCtrl.GravarComRetorno(ingressante);
-
-                if (ingressante == null)
-                    throw new Exception("Houve um erro ao tentar armazenar este registro. Por favor, tente novamente e, se o problema persistir, entre em contato com o administrador do sistema.");
+                ingressanteCtrl.Gravar(ingressante);
 
                 //PREENCHENTO OS REGISTROS NA GRID
                 DataTable dt = new DataTable();
@@ -1478,11 +1481,11 @@ namespace SDI.Views
                 }
                 else if (!DataValida(txtPassaporteDataEmissao.Text))
                 {
-                    throw new Exception("A data de emissão informada para o ASO é inválida.");
+                    throw new Exception("A data de emissão informada para o passaporte é inválida.");
                 }
                 else if (!DataValida(txtPassaporteValidade.Text))
                 {
-                    throw new Exception("A data de validade informada para o ASO é inválida.");
+                    throw new Exception("A data de validade informada para o passaporte é inválida.");
                 }
                 else if (Convert.ToDateTime(txtPassaporteValidade.Text) < Convert.ToDateTime(txtDataFinal.Text))//verifica se o passaporte tá ta validade
                 {
