@@ -135,9 +135,11 @@ namespace SDI.Views
                     DAL.Entity.SDI.DeclaracaoIngresso DeclaracaoIngresso = new DeclaracaoIngressoCtrl().ObterPorId(Convert.ToInt32(IdDeclaracaoIngresso));
                     if (DeclaracaoIngresso != null)
                     {
-                        // The history query returns at most one row: the most recent entry among
-                        // declarations in states 1 or 3.
-                        DSHistorico.SelectCommand = "select descricao, resp, data from (select h.descricao, p.nome resp, date_format(h.data, '%d/%m/%Y') data from sdi_historico_di h inner join sdi_declaracao_ingresso di on di.id_declaracao_ingresso = h.id_declaracao_ingresso left join usuario u on u.id_usuario = h.id_usuario left join sdi_usuario_dados_pessoais p on p.id_usuario = u.id_usuario where di.estado in(1,3) order by h.data desc) t limit 1";
+                        // The history query returns at most one row: the most recent entry of this
+                        // declaration while it is in state 1 or 3.
+                        DSHistorico.SelectParameters.Clear();
+                        DSHistorico.SelectParameters.Add("IdDeclaracaoIngresso", DeclaracaoIngresso.Id.ToString());
+                        DSHistorico.SelectCommand = "select descricao, resp, data from (select h.descricao, p.nome resp, date_format(h.data, '%d/%m/%Y') data from sdi_historico_di h inner join sdi_declaracao_ingresso di on di.id_declaracao_ingresso = h.id_declaracao_ingresso left join usuario u on u.id_usuario = h.id_usuario left join sdi_usuario_dados_pessoais p on p.id_usuario = u.id_usuario where di.estado in(1,3) and h.id_declaracao_ingresso = @IdDeclaracaoIngresso order by h.data desc) t limit 1";
                         grdHistorico.DataBind();
                         // The popup opens only when a row was bound. Otherwise the user gets a
                         // message.
@@ -695,15 +697,15 @@ namespace SDI.Views
             }
             if (txtPalavraChaveOpi.Text.Length > 0)
             {
-                // Criterion "0" searches by substring, for example "MAR" matches "%MAR%". Other
-                // criteria compare for exact equality. The keyword is upper-cased to match
+                // Criterion "0" searches by substring, for example "MAR" matches "%MAR%", "1" by
+                // prefix, and "2" compares for exact equality. The keyword is upper-cased to match
                 // upper(embarcacao).
                 if (ddlCriterioOpi.SelectedValue == "0")
                 {
                     Query += " and upper(embarcacao) like @PalavraChave";
                     DSResultadoPesquisaOpi.SelectParameters.Add("PalavraChave", "%" + txtPalavraChaveOpi.Text.ToUpper() + "%");
                 }
-                else if (ddlCriterioOpi.SelectedValue == "0")
+                else if (ddlCriterioOpi.SelectedValue == "1")
                 {
                     Query += " and upper(embarcacao) like @PalavraChave";
                     DSResultadoPesquisaOpi.SelectParameters.Add("PalavraChave", txtPalavraChaveOpi.Text.ToUpper() + "%");
@@ -792,8 +794,8 @@ namespace SDI.Views
                         {
                             DAL.Entity.SDI.DeclaracaoIngresso DeclaracaoIngresso = DeclaracaoIngressoCtrl.ObterPorId(Convert.ToInt32(grdIngressante.Rows[i].Cells[1].Text));
                             // The personal data read here belongs to the logged-in user. It
-                            // supplies the name in the notice and the address the notice is sent
-                            // to.
+                            // supplies the name in the notice; the notice goes to the user who
+                            // made the declaration.
                             UsuarioDadosPessoais = UsuarioDadosPessoaisCtrl.ObterPorId(Usuario.Id);
                             if (DeclaracaoIngresso != null)
                             {
@@ -834,7 +836,7 @@ namespace SDI.Views
                                 }
                                     
                                 TextoMensagem = "SUA DECLARAÇÃO DE INGRESSO (CÓDIGO: " + DeclaracaoIngresso.Id.ToString().PadLeft(8, '0') + ") FOI REPROVADA PELO(A) " + Perfil + ". ENTRE NO CONTROLE DE DECLARAÇÃO DE INGRESSO PARA VISUALIZAR OS DETALHES DESTA REPROVAÇÃO.";
-                                EnviarEmail(Titulo, TextoMensagem, 0, 'R', UsuarioDadosPessoais.Email.ToLower());
+                                EnviarEmail(Titulo, TextoMensagem, 0, 'R', UsuarioDadosPessoaisCtrl.ObterPorId(DeclaracaoIngresso.IdUsuario).Email.ToLower());
                             }
                             
                         }
