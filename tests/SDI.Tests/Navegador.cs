@@ -50,6 +50,7 @@ namespace SDI.Tests
 
         public string EnviarArquivos(string botao, Dictionary<string, string> arquivos, params string[] valores)
         {
+            Assert.Matches("<form [^>]*enctype=\"multipart/form-data\"", Html);
             return Postar(null, Nome(botao), valores, arquivos);
         }
 
