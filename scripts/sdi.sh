@@ -43,7 +43,7 @@ if ! (echo > /dev/tcp/127.0.0.1/8080) 2>/dev/null; then
     (setsid nginx -p "$RUN/nginx" -c "$ROOT/conf/nginx.conf" >"$RUN/nginx.log" 2>&1 &)
 fi
 for i in $(seq 120); do
-    curl -s -o /dev/null -f http://127.0.0.1:8080/Security/Login.aspx && break
+    /usr/bin/python3 -c "import urllib.request; urllib.request.urlopen('http://127.0.0.1:8080/Security/Login.aspx', timeout=60)" 2>/dev/null && break
     sleep 1
 done
 echo "SDI: http://127.0.0.1:8080/Security/Login.aspx (mail log: $RUN/mail.log)"
