@@ -20,7 +20,7 @@ namespace DAL.Persistence
     {
         public object ObterPorId(Type Tipo, object Id)
         {
-            return Listar(Tipo, new[] { new KeyValuePair<PropertyInfo, object>(Chave(Tipo), Id) }, null).Cast<object>().FirstOrDefault();
+            return Primeiro(Listar(Tipo, new[] { new KeyValuePair<PropertyInfo, object>(Chave(Tipo), Id) }, null));
         }
 
         public IList ListarTodos(Type Tipo)
@@ -40,17 +40,17 @@ namespace DAL.Persistence
 
         public IList ListarTodos(Type Tipo, string Campo, Type TipoValor, string Valor, string Ordem)
         {
-            return Listar(Tipo, new[] { Criterio(Tipo, Campo, Convert.ChangeType(Valor, TipoValor)) }, Ordem);
+            return Listar(Tipo, new[] { Criterio(Tipo, Campo, TipoValor, Valor) }, Ordem);
         }
 
         public object ObterPorCriterio(Type Tipo, string Campo, Type TipoValor, string Valor)
         {
-            return Listar(Tipo, new[] { Criterio(Tipo, Campo, Convert.ChangeType(Valor, TipoValor)) }, null).Cast<object>().FirstOrDefault();
+            return Primeiro(Listar(Tipo, new[] { Criterio(Tipo, Campo, TipoValor, Valor) }, null));
         }
 
         public object ObterPorCriterio(Type Tipo, string Campo, Type TipoValor, string Valor, string Campo2, Type TipoValor2, string Valor2)
         {
-            return Listar(Tipo, new[] { Criterio(Tipo, Campo, Convert.ChangeType(Valor, TipoValor)), Criterio(Tipo, Campo2, Convert.ChangeType(Valor2, TipoValor2)) }, null).Cast<object>().FirstOrDefault();
+            return Primeiro(Listar(Tipo, new[] { Criterio(Tipo, Campo, TipoValor, Valor), Criterio(Tipo, Campo2, TipoValor2, Valor2) }, null));
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace DAL.Persistence
 
         public object CriarComRetorno(object Dados)
         {
-            return Criar(Dados) ? ObterPorId(Dados.GetType(), Chave(Dados.GetType()).GetValue(Dados)) : null;
+            return Criar(Dados) ? Recarregar(Dados) : null;
         }
 
         public bool Atualizar(object Dados)
@@ -106,7 +106,7 @@ namespace DAL.Persistence
 
         public object AtualizarComRetorno(object Dados)
         {
-            return Atualizar(Dados) ? ObterPorId(Dados.GetType(), Chave(Dados.GetType()).GetValue(Dados)) : null;
+            return Atualizar(Dados) ? Recarregar(Dados) : null;
         }
 
         public bool Excluir(object Dados)
@@ -141,18 +141,21 @@ namespace DAL.Persistence
                     comando.CommandText += " order by `" + Coluna(Propriedade(Tipo, Ordem)) + "`";
                 }
 
+                PropertyInfo[] propriedades = Tipo.GetProperties();
+                string[] colunas = propriedades.Select(Coluna).ToArray();
+                Type[] destinos = propriedades.Select(p => Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType).ToArray();
+
                 using (MySqlDataReader leitor = comando.ExecuteReader())
                 {
                     while (leitor.Read())
                     {
                         object item = Activator.CreateInstance(Tipo);
-                        foreach (PropertyInfo p in Tipo.GetProperties())
+                        for (int i = 0; i < propriedades.Length; i++)
                         {
-                            object valor = leitor[Coluna(p)];
+                            object valor = leitor[colunas[i]];
                             if (valor != DBNull.Value)
                             {
-                                Type destino = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
-                                p.SetValue(item, destino == typeof(char) ? Convert.ToString(valor)[0] : Convert.ChangeType(valor, destino));
+                                propriedades[i].SetValue(item, destinos[i] == typeof(char) ? Convert.ToString(valor)[0] : Convert.ChangeType(valor, destinos[i]));
                             }
                         }
                         lista.Add(item);
@@ -178,6 +181,21 @@ namespace DAL.Persistence
         protected KeyValuePair<PropertyInfo, object> Criterio(Type Tipo, string Campo, object Valor)
         {
             return new KeyValuePair<PropertyInfo, object>(Propriedade(Tipo, Campo), Valor);
+        }
+
+        protected KeyValuePair<PropertyInfo, object> Criterio(Type Tipo, string Campo, Type TipoValor, string Valor)
+        {
+            return Criterio(Tipo, Campo, Convert.ChangeType(Valor, TipoValor));
+        }
+
+        protected object Primeiro(IList Lista)
+        {
+            return Lista.Count > 0 ? Lista[0] : null;
+        }
+
+        protected object Recarregar(object Dados)
+        {
+            return ObterPorId(Dados.GetType(), Chave(Dados.GetType()).GetValue(Dados));
         }
 
         protected PropertyInfo Propriedade(Type Tipo, string Nome)
