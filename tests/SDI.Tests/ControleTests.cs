@@ -58,7 +58,7 @@ namespace SDI.Tests
             string selecao = Navegador.NomeNaLinha(Linha(reprovada), "chkSeleciona");
             Navegador.Clicar("btnAbrirPopUpMotivoReprovacao");
 
-            Assert.Contains("Por favor, informe o motivo da reprovação antes de continuar.", Navegador.Clicar("btnReprovar", selecao, "on", "txtMotivoReprovacao", "  "));
+            Assert.Contains("Por favor, informe o motivo da reprovação antes de continuar.", Navegador.Clicar("btnReprovar", selecao, "on"));
             Assert.Equal(2, Estado(reprovada));
 
             string motivo = "documento vencido " + Ambiente.Codigo(6);

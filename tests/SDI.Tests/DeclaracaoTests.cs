@@ -21,7 +21,20 @@ namespace SDI.Tests
         {
             Opi = Ambiente.CriarOpi(Chefe);
             Navegador.Entrar(Chefe.Login, "segredo");
+            AbrirDeclaracao();
+        }
+
+        void AbrirDeclaracao()
+        {
+            Navegador.Abrir("Views/DeclaracaoIngresso.aspx");
             Navegador.Enviar("txtDataFinal", "txtDataInicial", "01/03/2027", "txtDataFinal", "10/03/2027");
+        }
+
+        void AbrirCadastro(string tipo)
+        {
+            Navegador.Clicar("btnIncluirIngressante");
+            Navegador.Clicar("btnAdicionarIngressante");
+            Navegador.Enviar("ddlTipoIngressanteCadastro", "ddlTipoIngressanteCadastro", tipo);
         }
 
         void Incluir(Ingressante ingressante)
@@ -65,16 +78,9 @@ namespace SDI.Tests
         public void CadastrarTripulanteGuardaOsArquivosComOSeuCodigo()
         {
             string nome = "TRIPULANTE " + Ambiente.Codigo(10);
-            Navegador.Clicar("btnIncluirIngressante");
-            Navegador.Clicar("btnAdicionarIngressante");
-            Navegador.Enviar("ddlTipoIngressanteCadastro", "ddlTipoIngressanteCadastro", "T");
+            AbrirCadastro("T");
             string[] campos = { "txtNomeIngressanteCadastro", nome, "txtCpf", "111.111.111-11", "txtCTPSNumero", "1234", "txtCTPSSerie", "001" };
             Dictionary<string, string> arquivos = new Dictionary<string, string> { { "fuContrato", "contrato.pdf" }, { "fuQualificacaoCivil", "rg.pdf" } };
-
-            Navegador.Enviar("chkEstrangeiro", "chkEstrangeiro", "on");
-            string html = Navegador.EnviarArquivos("btnSalvarIngressante", arquivos, campos.Concat(new[] { "txtPassaporteNumero", "123", "txtPassaporteDataEmissao", "31/02/2027", "txtPassaporteValidade", "01/01/2030" }).ToArray());
-            Assert.Contains("A data de emissão informada para o passaporte é inválida.", html);
-            Navegador.Enviar("chkEstrangeiro", "chkEstrangeiro", null);
 
             Assert.Contains("Por favor, informe o CPF corretamente.", Navegador.EnviarArquivos("btnSalvarIngressante", arquivos, campos));
             Assert.Null(new IngressanteCtrl().ObterPorNome(nome));
@@ -89,6 +95,38 @@ namespace SDI.Tests
             Assert.True(File.Exists(Path.Combine(Ambiente.Raiz, "src/Site/Upload/Contrato", ingressante.Id + ".pdf")));
             Assert.True(File.Exists(Path.Combine(Ambiente.Raiz, "src/Site/Upload/QualificacaoCivil", ingressante.Id + ".pdf")));
             Assert.Contains(">" + nome + "<", Navegador.Html);
+
+            // Foreigners give a passport and no CPF: a second one is not refused for the first one's empty CPF.
+            foreach (string estrangeiro in new[] { "ESTRANGEIRO " + Ambiente.Codigo(10), "ESTRANGEIRO " + Ambiente.Codigo(10) })
+            {
+                AbrirCadastro("T");
+                Navegador.Enviar("chkEstrangeiro", "chkEstrangeiro", "on");
+                string[] passaporte = { "txtNomeIngressanteCadastro", estrangeiro, "txtCTPSNumero", "1234", "txtCTPSSerie", "001", "txtPassaporteNumero", "123", "txtPassaporteDataEmissao", "31/02/2027", "txtPassaporteValidade", "01/01/2030" };
+                Assert.Contains("A data de emissão informada para o passaporte é inválida.", Navegador.EnviarArquivos("btnSalvarIngressante", arquivos, passaporte));
+                passaporte[9] = "01/02/2027";
+                Navegador.EnviarArquivos("btnSalvarIngressante", arquivos, passaporte);
+                Assert.Equal('S', new IngressanteCtrl().ObterPorNome(estrangeiro).Estrangeiro);
+            }
+        }
+
+        [Fact]
+        public void CadastrarPrestadorComAValidadeDoAsoUmAnoAposAEmissao()
+        {
+            Empresa empresa = new EmpresaCtrl().GravarComRetorno(new Empresa { Nome = "PRESTADORA " + Ambiente.Codigo(8), Tipo = 'P' });
+            string nome = "PRESTADOR " + Ambiente.Codigo(10);
+            AbrirDeclaracao();
+            AbrirCadastro("P");
+
+            string html = Navegador.Enviar("txtASODataEmissao", "txtASODataEmissao", "15/06/2026");
+            Assert.Equal("15/06/2027", Navegador.Valor("txtASOValidade"));
+            Assert.Matches("id=\"[^\"]*pnlPopUpCadastroIngressante\"[^>]*style=\"display:block", html);
+
+            Navegador.EnviarArquivos("btnSalvarIngressante", new Dictionary<string, string> { { "fuContrato", "contrato.pdf" }, { "fuQualificacaoCivil", "rg.pdf" } },
+                "txtNomeIngressanteCadastro", nome, "ddlEmpresaPrestadoraCadastroIngressante", empresa.Id.ToString(), "txtCpf", Ambiente.CpfValido(), "txtCTPSNumero", "1234", "txtCTPSSerie", "001",
+                "txtASONumero", "55", "txtCertificadoNR33Numero", "66", "txtCertificadoNR33DataEmissao", "01/01/2027", "txtCertificadoNR33Validade", "01/01/2028");
+            Ingressante ingressante = new IngressanteCtrl().ObterPorNome(nome);
+            Assert.Equal(empresa.Id, ingressante.IdEmpresa);
+            Assert.Equal(new DateTime(2027, 6, 15), ingressante.ASODataValidade);
         }
 
         [Fact]
@@ -123,7 +161,7 @@ namespace SDI.Tests
         }
 
         [Fact]
-        public void PedidoDeCrachaDeUmPrestador()
+        public void PedidoDeCrachaDeUmPrestadorEDeUmTripulanteSemEmpresa()
         {
             Empresa empresa = new EmpresaCtrl().GravarComRetorno(new Empresa { Nome = "PRESTADORA " + Ambiente.Codigo(8), Tipo = 'P' });
             Ingressante ingressante = Ambiente.CriarIngressante('P', empresa.Id);
@@ -134,6 +172,14 @@ namespace SDI.Tests
 
             html = Navegador.Abrir("Views/PedidoCracha.aspx");
             foreach (string texto in new[] { ingressante.Nome, ingressante.CPF, empresa.Nome, Opi.Embarcacao.ToUpper() })
+                Assert.Contains(">" + texto + "</span>", html);
+
+            Ingressante tripulante = Ambiente.CriarIngressante('T', 0);
+            AbrirDeclaracao();
+            Incluir(tripulante);
+            Navegador.ClicarNaLinha(">" + tripulante.Id + "<", "btnPedidoCracha");
+            html = Navegador.Abrir("Views/PedidoCracha.aspx");
+            foreach (string texto in new[] { tripulante.Nome, tripulante.CPF, Opi.Embarcacao.ToUpper() })
                 Assert.Contains(">" + texto + "</span>", html);
         }
     }

@@ -769,9 +769,9 @@ namespace SDI.Views
                 string Perfil = string.Empty;
 
                 int Cont = 0;
-                // Spaces are removed before the length test, so a reason made only of spaces
-                // counts as empty.
-                if (txtMotivoReprovacao.Text.Replace(" ", "").Length == 0)
+                // White space is trimmed before the length test, so a reason made only of
+                // spaces, tabs or line breaks counts as empty.
+                if (txtMotivoReprovacao.Text.Trim().Length == 0)
                 {
                     throw new Exception("Por favor, informe o motivo da reprovação antes de continuar.");
                 }

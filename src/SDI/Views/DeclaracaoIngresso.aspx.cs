@@ -410,6 +410,8 @@ namespace SDI.Views
             {
                 lblMensagemCadastroIngressante.Text = erro.Message;
             }
+
+            PopUpCadastroIngressante.Show();
         }
 
         protected void CancelarCadastroEmpresa(object sender, EventArgs e)
@@ -1468,7 +1470,7 @@ namespace SDI.Views
                 throw new Exception("Um registro foi encontrato na base de dados com o mesmo nome utilizado. Por favor, tente novamente.");
             }
 
-            if (new IngressanteCtrl().ObterPorCPF(txtCpf.Text) != null)
+            if (txtCpf.Text.Trim().Length > 0 && new IngressanteCtrl().ObterPorCPF(txtCpf.Text) != null)
             {
                 throw new Exception("O CPF informado já está em uso. Por favor, tente novamente.");
             }

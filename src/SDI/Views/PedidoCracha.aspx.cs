@@ -27,12 +27,12 @@ namespace SDI.Views
                 Ingressante i = (Ingressante)Session["Ingressante"];
                 lblNome.Text = i.Nome;
                 lblCpf.Text = i.CPF;
-                lblEmpresa.Text = new EmpresaCtrl().ObterPorId(i.IdEmpresa).Nome;
+                lblEmpresa.Text = i.IdEmpresa != 0 ? new EmpresaCtrl().ObterPorId(i.IdEmpresa).Nome : string.Empty;
                 lblEmbarcacao.Text = Session["Embarcacao"].ToString();
 
                 lblName.Text = i.Nome;
                 lblPassport.Text = i.PassaporteNumero.ToString();
-                lblCompany.Text = new EmpresaCtrl().ObterPorId(i.IdEmpresa).Nome;
+                lblCompany.Text = i.IdEmpresa != 0 ? new EmpresaCtrl().ObterPorId(i.IdEmpresa).Nome : string.Empty;
                 lblShip.Text = Session["Embarcacao"].ToString();
             }
             catch
