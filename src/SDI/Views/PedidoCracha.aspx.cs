@@ -32,7 +32,7 @@ namespace SDI.Views
 
                 lblName.Text = i.Nome;
                 lblPassport.Text = i.PassaporteNumero.ToString();
-                lblCompany.Text = i.IdEmpresa != 0 ? new EmpresaCtrl().ObterPorId(i.IdEmpresa).Nome : string.Empty;
+                lblCompany.Text = lblEmpresa.Text;
                 lblShip.Text = Session["Embarcacao"].ToString();
             }
             catch
