@@ -84,6 +84,8 @@ namespace SDI.Tests
 
             Assert.Contains("Por favor, informe o CPF corretamente.", Navegador.EnviarArquivos("btnSalvarIngressante", arquivos, campos));
             Assert.Null(new IngressanteCtrl().ObterPorNome(nome));
+            campos[3] = "529.982.247-2A";
+            Assert.Contains("Por favor, informe o CPF corretamente.", Navegador.EnviarArquivos("btnSalvarIngressante", arquivos, campos));
 
             campos[3] = Ambiente.CpfValido();
             Navegador.EnviarArquivos("btnSalvarIngressante", arquivos, campos);

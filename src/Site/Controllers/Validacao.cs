@@ -44,6 +44,10 @@ namespace Site.Controllers
 
                     for (indice = 0; indice < 11; indice++)
                     {
+                        if (CPFAux[indice] < '0' || CPFAux[indice] > '9')
+                        {
+                            return false;
+                        }
                         multiplicadores[indice] = int.Parse(CPFAux[indice].ToString());
                     }
 
@@ -118,6 +122,9 @@ namespace Site.Controllers
 
             try
             {
+                if (CNPJAux.Length != 14)
+                    return false;
+
                 for (i = 0; i < 14; i++)
                 {
                     digitos[i] = int.Parse(CNPJAux.Substring(i, 1));
@@ -151,7 +158,7 @@ namespace Site.Controllers
             {
                 cep = cep.Substring(0, 5) + "-" + cep.Substring(5, 3);
             }
-            return Regex.IsMatch(cep, "[0-9]{5}-[0-9]{3}");
+            return Regex.IsMatch(cep, "^[0-9]{5}-[0-9]{3}$");
         }
 
         public static bool EmailValido(string email)
