@@ -382,60 +382,60 @@ namespace SDI.Views
         {
             try
             {
-                MailMessage Email = new MailMessage();
-                SmtpClient Smtp = new SmtpClient();
-                System.Net.NetworkCredential SMTPUserInfo = new System.Net.NetworkCredential("ti@empresa.example", "SMTP_PASSWORD");
-
-                //Duas contas, sendo uma de destino.
-                Email.From = new MailAddress("ti@empresa.example");
-                Email.To.Add("ti@empresa.example");
-
-                if (Tipo == 'A')
+                using (MailMessage Email = new MailMessage())
+                using (SmtpClient Smtp = new SmtpClient())
                 {
-                    IList ListaUsuarioPerfil = new UsuarioPerfilCtrl().ListarTodos(IdPerfil);
-                    // An empty profile list still sends the message, addressed only to the sender
-                    // account.
-                    if (ListaUsuarioPerfil.Count > 0)
+                    System.Net.NetworkCredential SMTPUserInfo = new System.Net.NetworkCredential("ti@empresa.example", System.Configuration.ConfigurationManager.AppSettings["SenhaSmtpEmpresa"]);
+
+                    //Duas contas, sendo uma de destino.
+                    Email.From = new MailAddress("ti@empresa.example");
+                    Email.To.Add("ti@empresa.example");
+
+                    if (Tipo == 'A')
                     {
-                        foreach (UsuarioPerfil up in ListaUsuarioPerfil)
+                        IList ListaUsuarioPerfil = new UsuarioPerfilCtrl().ListarTodos(IdPerfil);
+                        // An empty profile list still sends the message, addressed only to the sender
+                        // account.
+                        if (ListaUsuarioPerfil.Count > 0)
                         {
-                            UsuarioDadosPessoais UsuarioDadosPessoais = new UsuarioDadosPessoaisCtrl().ObterPorId(up.IdUsuario);
-                            // Users with a null or empty address are skipped, so one missing
-                            // address does not break the send.
-                            if (UsuarioDadosPessoais.Email != null && UsuarioDadosPessoais.Email != string.Empty)
+                            foreach (UsuarioPerfil up in ListaUsuarioPerfil)
                             {
-                                Email.To.Add(UsuarioDadosPessoais.Email.ToLower());
+                                UsuarioDadosPessoais UsuarioDadosPessoais = new UsuarioDadosPessoaisCtrl().ObterPorId(up.IdUsuario);
+                                // Users with a null or empty address are skipped, so one missing
+                                // address does not break the send.
+                                if (UsuarioDadosPessoais.Email != null && UsuarioDadosPessoais.Email != string.Empty)
+                                {
+                                    Email.To.Add(UsuarioDadosPessoais.Email.ToLower());
+                                }
                             }
                         }
                     }
+                    else
+                    {
+                        Email.To.Add(Destinatario);
+                    }
+
+                    Email.Priority = MailPriority.Normal;
+                    Email.IsBodyHtml = true;
+                    Email.Subject = "SDI - Sistema de Declaração de Ingresso";
+                    // Title and text are joined with no separator.
+                    Email.Body = Titulo + Mensagem;
+                    // Subject and body are encoded as ISO-8859-1 so the Portuguese accents in the
+                    // fixed texts are kept.
+                    Email.SubjectEncoding = Encoding.GetEncoding("ISO-8859-1");
+                    Email.BodyEncoding = Encoding.GetEncoding("ISO-8859-1");
+
+                    //Configuracao do Host SMTP
+                    Smtp.Host = "smtp.empresa.example";
+                    Smtp.UseDefaultCredentials = false;
+                    Smtp.Credentials = SMTPUserInfo;
+                    // Port 587 is the usual SMTP submission port. The credentials are set explicitly
+                    // because default credentials are turned off.
+                    Smtp.Port = 587;
+
+                    //Enviar a mensagem para o destinatário
+                    Smtp.Send(Email);
                 }
-                else
-                {
-                    Email.To.Add(Destinatario);
-                }
-
-                Email.Priority = MailPriority.Normal;
-                Email.IsBodyHtml = true;
-                Email.Subject = "SDI - Sistema de Declaração de Ingresso";
-                // Title and text are joined with no separator.
-                Email.Body = Titulo + Mensagem;
-                // Subject and body are encoded as ISO-8859-1 so the Portuguese accents in the
-                // fixed texts are kept.
-                Email.SubjectEncoding = Encoding.GetEncoding("ISO-8859-1");
-                Email.BodyEncoding = Encoding.GetEncoding("ISO-8859-1");
-
-                //Configuracao do Host SMTP
-                Smtp.Host = "smtp.empresa.example";
-                Smtp.UseDefaultCredentials = false;
-                Smtp.Credentials = SMTPUserInfo;
-                // Port 587 is the usual SMTP submission port. The credentials are set explicitly
-                // because default credentials are turned off.
-                Smtp.Port = 587;
-
-                //Enviar a mensagem para o destinatário
-                Smtp.Send(Email);
-
-                Email.Dispose();
             }
             catch (Exception ex)
             {

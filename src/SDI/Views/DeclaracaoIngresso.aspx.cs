@@ -494,41 +494,42 @@ namespace SDI.Views
         {
             try
             {
-                MailMessage email = new MailMessage();
-                SmtpClient smtp = new SmtpClient();
-                NetworkCredential credenciais = new NetworkCredential("ti@mail.example", "SMTP_PASSWORD");
-
-                email.From = new MailAddress("ti@mail.example");
-
-                IList lista = new UsuarioPerfilCtrl().ListarTodos(3);
-
-                if (lista.Count > 0)
+                using (MailMessage email = new MailMessage())
+                using (SmtpClient smtp = new SmtpClient())
                 {
-                    foreach (UsuarioPerfil item in lista)
-                    {
-                        var objusu = new UsuarioDadosPessoaisCtrl().ObterPorId(item.IdUsuario);
+                    NetworkCredential credenciais = new NetworkCredential("ti@mail.example", System.Configuration.ConfigurationManager.AppSettings["SenhaSmtpMail"]);
 
-                        if (objusu.Email != null && objusu.Email != string.Empty)
+                    email.From = new MailAddress("ti@mail.example");
+
+                    IList lista = new UsuarioPerfilCtrl().ListarTodos(3);
+
+                    if (lista.Count > 0)
+                    {
+                        foreach (UsuarioPerfil item in lista)
                         {
-                            email.To.Add(objusu.Email.ToLower());
+                            var objusu = new UsuarioDadosPessoaisCtrl().ObterPorId(item.IdUsuario);
+
+                            if (objusu.Email != null && objusu.Email != string.Empty)
+                            {
+                                email.To.Add(objusu.Email.ToLower());
+                            }
                         }
                     }
+
+                    email.Priority = MailPriority.Normal;
+                    email.IsBodyHtml = true;
+                    email.Subject = "SDI - Sistema de Declaração de Ingresso";
+                    email.Body = Titulo + Mensagem;
+                    email.SubjectEncoding = System.Text.Encoding.GetEncoding("ISO-8859-1");
+                    email.BodyEncoding = System.Text.Encoding.GetEncoding("ISO-8859-1");
+
+                    smtp.Host = "smtp.mail.example";
+                    smtp.UseDefaultCredentials = false;
+                    smtp.Credentials = credenciais;
+                    smtp.Port = 587;
+
+                    smtp.Send(email);
                 }
-
-                email.Priority = MailPriority.Normal;
-                email.IsBodyHtml = true;
-                email.Subject = "SDI - Sistema de Declaração de Ingresso";
-                email.Body = Titulo + Mensagem;
-                email.SubjectEncoding = System.Text.Encoding.GetEncoding("ISO-8859-1");
-                email.BodyEncoding = System.Text.Encoding.GetEncoding("ISO-8859-1");
-
-                smtp.Host = "smtp.mail.example";
-                smtp.UseDefaultCredentials = false;
-                smtp.Credentials = credenciais;
-                smtp.Port = 587;
-
-                smtp.Send(email);
-                email.Dispose();
             }
             catch (Exception err)
             {
