@@ -31,8 +31,8 @@ namespace Site.Controllers
         {
             try
             {
-                // Ordered by "Id"; the cast assumes the DAL returns an IList.
-                return (IList)new GenericDAL().ListarTodos(typeof(DeclaracaoIngresso), "Id");
+                // Ordered by "Id".
+                return new GenericDAL().ListarTodos(typeof(DeclaracaoIngresso), "Id");
             }
             catch
             {

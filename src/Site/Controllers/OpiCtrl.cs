@@ -28,7 +28,7 @@ namespace Site.Controllers
             try
             {
                 // Records come back ordered by "Embarcacao".
-                return (IList)new GenericDAL().ListarTodos(typeof(Opi), "Embarcacao");
+                return new GenericDAL().ListarTodos(typeof(Opi), "Embarcacao");
             }
             catch
             {

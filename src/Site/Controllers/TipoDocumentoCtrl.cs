@@ -29,7 +29,7 @@ namespace Site.Controllers
             {
                 // Sorted by "Descricao" rather than by Id, so lists come back in description
                 // order.
-                return (IList)new GenericDAL().ListarTodos(typeof(TipoDocumento), "Descricao");
+                return new GenericDAL().ListarTodos(typeof(TipoDocumento), "Descricao");
             }
             catch
             {

@@ -36,9 +36,9 @@ namespace Site.Controllers
         {
             try
             {
-                UsuarioDadosPessoais ctrl = ObterPorId(Dados.IdUsuario);
+                UsuarioDadosPessoais vDadosPessoais = ObterPorId(Dados.IdUsuario);
 
-                if (ctrl == null)
+                if (vDadosPessoais == null)
                     return new GenericDAL().Criar(Dados);
                 else
                     return new GenericDAL().Atualizar(Dados);
