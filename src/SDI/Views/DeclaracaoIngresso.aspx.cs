@@ -136,9 +136,9 @@ namespace SDI.Views
 
                         if (lista.Count > 0)
                         {
-                            OpiUsuario oPIUsuario = (OpiUsuario)lista[0];
+                            OpiUsuario opiUsuario = (OpiUsuario)lista[0];
 
-                            opi = new OpiCtrl().ObterPorId(oPIUsuario.IdOpi);
+                            opi = new OpiCtrl().ObterPorId(opiUsuario.IdOpi);
 
                             if (opi != null)
                             {
@@ -148,7 +148,7 @@ namespace SDI.Views
                             }
                             else
                             {
-                                throw new Exception("A OPI " + oPIUsuario.IdOpi + " associada ao seu usuário não foi localizada. Por favor, entre em contato com o setor responsável.");
+                                throw new Exception("A OPI " + opiUsuario.IdOpi + " associada ao seu usuário não foi localizada. Por favor, entre em contato com o setor responsável.");
                             }
                         }
                     }
@@ -533,9 +533,7 @@ namespace SDI.Views
             }
             catch (Exception err)
             {
-                string erro = err.Message;
-
-                if (!erro.Contains("Caixa de correio não disponível.") && !erro.Contains("Relay access denied"))
+                if (!err.Message.Contains("Caixa de correio não disponível.") && !err.Message.Contains("Relay access denied"))
                 {
                     throw new Exception(err.Message + err.InnerException);
                 }
@@ -553,7 +551,7 @@ namespace SDI.Views
             {
                 LimparMensagem();
 
-                int Incluidos = 0, Igonorados = 0;
+                int Incluidos = 0, Ignorados = 0;
                 bool ExisteNaGrid = false;
                 Ingressante ingressante = null;
 
@@ -607,7 +605,7 @@ namespace SDI.Views
                                 if (dt.Rows[j]["id"].ToString().Trim() == ingressante.Id.ToString())
                                 {
                                     ExisteNaGrid = true;
-                                    Igonorados++;
+                                    Ignorados++;
                                 }
                             }
                         }
@@ -653,7 +651,7 @@ namespace SDI.Views
                 if (Incluidos > 0)
                 {
                     lblGridIngressante.Text = null;
-                    lblMensagemIncluirIngressante.Text = Incluidos + " ingressantes(s) incluídos(s). " + Igonorados + " ignorado(s).";
+                    lblMensagemIncluirIngressante.Text = Incluidos + " ingressantes(s) incluídos(s). " + Ignorados + " ignorado(s).";
                 }
                 else
                 {
@@ -1042,25 +1040,25 @@ namespace SDI.Views
                     if (grdIngressante.Rows.Count > 0)
                     {
                         DeclaracaoIngressoCtrl DICtrl = new DeclaracaoIngressoCtrl();
-                        int count = 0, igonorados = 0;
-                        string nignorados = string.Empty;
+                        int count = 0, ignorados = 0;
+                        string nomesIgnorados = string.Empty;
 
                         for (int i = 0; i < grdIngressante.Rows.Count; i++)
                         {
                             if (DICtrl.IngressanteRegistrado(Convert.ToInt32(grdIngressante.Rows[i].Cells[0].Text.Trim()), Convert.ToDateTime(txtDataInicial.Text), Convert.ToDateTime(txtDataFinal.Text)))
                             {
-                                nignorados += grdIngressante.Rows[i].Cells[1].Text;
+                                nomesIgnorados += grdIngressante.Rows[i].Cells[1].Text;
 
                                 if (i < grdIngressante.Rows.Count - 1)
                                 {
-                                    nignorados += ", ";
+                                    nomesIgnorados += ", ";
                                 }
                                 else
                                 {
-                                    nignorados += ".";
+                                    nomesIgnorados += ".";
                                 }
 
-                                igonorados++;
+                                ignorados++;
 
                                 continue;
                             }
@@ -1090,9 +1088,9 @@ namespace SDI.Views
 
                         lblGridIngressante.Text = count + " registro(s) armazenado(s) com sucesso! ";
 
-                        if (igonorados > 0)
+                        if (ignorados > 0)
                         {
-                            lblGridIngressante.Text += igonorados + " ingressante(s) não foi(ram) registrado(s) nesta declaração de ingresso por já ter(em) sido registrado(s) para esta data e ainda estar(em) pendente(s) de aprovação. Por favor, solicite o cancelamento destes para registrá-los posteriormente. Ingressante(s) não registrado(s): <strong>" + nignorados + "</strong>";
+                            lblGridIngressante.Text += ignorados + " ingressante(s) não foi(ram) registrado(s) nesta declaração de ingresso por já ter(em) sido registrado(s) para esta data e ainda estar(em) pendente(s) de aprovação. Por favor, solicite o cancelamento destes para registrá-los posteriormente. Ingressante(s) não registrado(s): <strong>" + nomesIgnorados + "</strong>";
                         }
 
                         if (count > 0) EnviarEmail("Novo(s) registro(s) pendente(s) de aprovação!", count + " declaração(ões) de ingresso registrada(s) pelo usuário " + Usuario.Login + " em " + System.DateTime.Now.Date + " e aguardando aprovação.");
@@ -1176,7 +1174,7 @@ namespace SDI.Views
 
                 Ingressante ingressante = new Ingressante();
                 IngressanteCtrl ingressanteCtrl = new IngressanteCtrl();
-                string Extensao = string.Empty;
+                string NomeArquivo = string.Empty;
 
                 ingressante.Tipo = Convert.ToChar(ddlTipoIngressanteCadastro.SelectedValue);
                 ingressante.Nome = txtNomeIngressanteCadastro.Text.ToUpper();
@@ -1223,13 +1221,13 @@ namespace SDI.Views
 
                 if (ddlTipoIngressanteCadastro.SelectedValue != "V")
                 {
-                    Extensao = ingressante.Id.ToString() + Path.GetExtension(fuContrato.PostedFile.FileName);
-                    ingressante.PathContrato = "~/Upload/Contrato/" + Extensao;
-                    fuContrato.PostedFile.SaveAs(Server.MapPath("~/Upload/Contrato") + "\\" + Extensao);
+                    NomeArquivo = ingressante.Id.ToString() + Path.GetExtension(fuContrato.PostedFile.FileName);
+                    ingressante.PathContrato = "~/Upload/Contrato/" + NomeArquivo;
+                    fuContrato.PostedFile.SaveAs(Server.MapPath("~/Upload/Contrato") + "\\" + NomeArquivo);
 
-                    Extensao = ingressante.Id.ToString() + Path.GetExtension(fuQualificacaoCivil.PostedFile.FileName);
-                    ingressante.PathQualificacaoCivil = "~/Upload/QualificacaoCivil/" + Extensao;
-                    fuQualificacaoCivil.PostedFile.SaveAs(Server.MapPath("~/Upload/QualificacaoCivil") + "\\" + Extensao);
+                    NomeArquivo = ingressante.Id.ToString() + Path.GetExtension(fuQualificacaoCivil.PostedFile.FileName);
+                    ingressante.PathQualificacaoCivil = "~/Upload/QualificacaoCivil/" + NomeArquivo;
+                    fuQualificacaoCivil.PostedFile.SaveAs(Server.MapPath("~/Upload/QualificacaoCivil") + "\\" + NomeArquivo);
                 }
 
                 ingressanteCtrl.Gravar(ingressante);
@@ -1436,7 +1434,7 @@ namespace SDI.Views
 
         protected void ValidarCamposCadastroIngressante()
         {
-            string erro = string.Empty;
+            string extensao = string.Empty;
 
             if (fuContrato.HasFile)
             {
@@ -1515,8 +1513,8 @@ namespace SDI.Views
                     throw new Exception("Por favor, selecione o arquivo do contrato.");
                 }
 
-                erro = Path.GetExtension(fuContrato.FileName).ToUpper();
-                if (erro != ".JPG" && erro != ".JPEG" && erro != ".BMP" && erro != ".PNG" && erro != ".PDF")
+                extensao = Path.GetExtension(fuContrato.FileName).ToUpper();
+                if (extensao != ".JPG" && extensao != ".JPEG" && extensao != ".BMP" && extensao != ".PNG" && extensao != ".PDF")
                 {
                     throw new Exception("Somente arquivos de imagem ou em formato PDF são permitidos.");
                 }
@@ -1526,8 +1524,8 @@ namespace SDI.Views
                     throw new Exception("Por favor, selecione o arquivo de qualificação civil.");
                 }
 
-                erro = Path.GetExtension(fuQualificacaoCivil.FileName).ToUpper();
-                if (erro != ".JPG" && erro != ".JPEG" && erro != ".BMP" && erro != ".PNG" && erro != ".PDF")
+                extensao = Path.GetExtension(fuQualificacaoCivil.FileName).ToUpper();
+                if (extensao != ".JPG" && extensao != ".JPEG" && extensao != ".BMP" && extensao != ".PNG" && extensao != ".PDF")
                 {
                     throw new Exception("Somente arquivos de imagem ou em formato PDF são permitidos.");
                 }
@@ -1583,8 +1581,8 @@ namespace SDI.Views
                     throw new Exception("Por favor, selecione o arquivo do contrato.");
                 }
 
-                erro = Path.GetExtension(fuContrato.FileName).ToUpper();
-                if (erro != ".JPG" && erro != ".JPEG" && erro != ".BMP" && erro != ".PNG" && erro != ".PDF")
+                extensao = Path.GetExtension(fuContrato.FileName).ToUpper();
+                if (extensao != ".JPG" && extensao != ".JPEG" && extensao != ".BMP" && extensao != ".PNG" && extensao != ".PDF")
                 {
                     throw new Exception("Somente arquivos de imagem ou em formato PDF são permitidos.");
                 }
@@ -1594,8 +1592,8 @@ namespace SDI.Views
                     throw new Exception("Por favor, selecione o arquivo de qualificação civil.");
                 }
 
-                erro = Path.GetExtension(fuQualificacaoCivil.FileName).ToUpper();
-                if (erro != ".JPG" && erro != ".JPEG" && erro != ".BMP" && erro != ".PNG" && erro != ".PDF")
+                extensao = Path.GetExtension(fuQualificacaoCivil.FileName).ToUpper();
+                if (extensao != ".JPG" && extensao != ".JPEG" && extensao != ".BMP" && extensao != ".PNG" && extensao != ".PDF")
                 {
                     throw new Exception("Somente arquivos de imagem ou em formato PDF são permitidos.");
                 }
