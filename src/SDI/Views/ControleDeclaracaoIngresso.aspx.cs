@@ -442,8 +442,7 @@ namespace SDI.Views
                 // Failures whose message contains either of these two texts are swallowed, so the
                 // status change the caller already saved is not reported as an error. Any other
                 // failure is rethrown with the inner exception text appended.
-                string Erro = ex.Message;
-                if (!Erro.Contains("Caixa de correio não disponível.") && !Erro.Contains("Relay access denied" ))
+                if (!ex.Message.Contains("Caixa de correio não disponível.") && !ex.Message.Contains("Relay access denied" ))
                 {
                     throw new Exception(ex.Message+ex.InnerException);
                 }
