@@ -46,7 +46,7 @@ namespace Site.Template
                 string vMonth = vCulture.TextInfo.ToTitleCase(vInfo.GetMonthName(DateTime.Now.Month));
                 string vDayName = vCulture.TextInfo.ToTitleCase(vInfo.GetDayName(DateTime.Now.DayOfWeek));
 
-                string vData = vDayName + ", " + vDay + " de " + vMonth + " de " + vYear; ;
+                string vData = vDayName + ", " + vDay + " de " + vMonth + " de " + vYear;
                 this.literalData.Text = vData;
             }
             catch
@@ -85,12 +85,12 @@ namespace Site.Template
             {
                 if (this.SessaoUsuarioAtiva())
                 {
-                    UsuarioDadosPessoais vDadosPesssoais;
-                    vDadosPesssoais = new UsuarioDadosPessoaisCtrl().ObterPorId(((Usuario)Session["Usuario"]).Id);
+                    UsuarioDadosPessoais vDadosPessoais;
+                    vDadosPessoais = new UsuarioDadosPessoaisCtrl().ObterPorId(((Usuario)Session["Usuario"]).Id);
 
-                    if (vDadosPesssoais != null)
+                    if (vDadosPessoais != null)
                     {
-                        lblNomeUsuario.Text = "USUÁRIO: " + vDadosPesssoais.Nome;
+                        lblNomeUsuario.Text = "USUÁRIO: " + vDadosPessoais.Nome;
                     }
                     else
                     {
