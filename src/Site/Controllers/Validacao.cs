@@ -38,8 +38,6 @@ namespace Site.Controllers
                     // Teste 2: Verificar os dois dígitos verificadores
                     int[] multiplicadores = new int[11];
                     int soma;
-                    int digitoVerificador1;
-                    int digitoVerificador2;
                     int resto;
 
                     for (indice = 0; indice < 11; indice++)
@@ -109,7 +107,6 @@ namespace Site.Controllers
             int[] resultado;
 
             int i;
-            string nrDig;
 
             string tabela = "6543298765432";
 
