@@ -69,8 +69,8 @@ namespace Site.Template
         {
             try
             {
-                Assembly vVersion = Assembly.GetExecutingAssembly();
-                FileVersionInfo vVersionInfo = FileVersionInfo.GetVersionInfo(vVersion.Location);
+                Assembly vAssembly = Assembly.GetExecutingAssembly();
+                FileVersionInfo vVersionInfo = FileVersionInfo.GetVersionInfo(vAssembly.Location);
                 this.lblVersao.Text = String.Format("{0}.{1}.{2}.{3}", vVersionInfo.ProductMajorPart, vVersionInfo.ProductMinorPart, vVersionInfo.ProductBuildPart, vVersionInfo.ProductPrivatePart);
             }
             catch
